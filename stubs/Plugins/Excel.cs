@@ -12,6 +12,12 @@ namespace FlexFramework.Excel
     {
         readonly Dictionary<string, WorkSheet> sheets = new Dictionary<string, WorkSheet>();
 
+        static WorkBook()
+        {
+            // ExcelDataReader asks for a code-page encoding even for .xlsx files.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        }
+
         public WorkBook(byte[] data)
         {
             using (IExcelDataReader reader = ExcelReaderFactory.CreateReader(new MemoryStream(data)))
@@ -22,7 +28,7 @@ namespace FlexFramework.Excel
                     while (reader.Read())
                     {
                         object[] values = new object[reader.FieldCount];
-                        reader.GetValues(values);
+                        for (int i = 0; i < values.Length; i++) values[i] = reader.GetValue(i);
                         rows.Add(new Row(values));
                     }
                     sheets[reader.Name] = new WorkSheet(rows);

@@ -36,7 +36,7 @@ public class PaintingCell : MonoBehaviour
         claimCube = Instantiate(PaintingManager.Instance.claimCube, transform);
         // Reparents the claim cube to the cell's own parent, so it sits beside the frame as a
         // sibling instead of following the frame's scale tween.
-        claimCube.SetParent(claimCube.parent);
+        claimCube.SetParent(transform.parent);
         claimCube.GetComponent<ClaimCube>().cell = this;
         claimCube.position = new Vector3(claimCube.position.x, 0.6f, claimCube.position.z);
     }

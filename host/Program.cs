@@ -92,7 +92,6 @@ public class Player
                 Engine.Broadcast("OnApplicationQuit");
                 PlayerPrefs.Save();
                 return false;
-            case "dbg": { var g = Find(words[1]); Console.WriteLine(g == null ? "null" : g.name + " act=" + g.activeSelf + "/" + g.activeInHierarchy + " pos=" + g.transform.position + " scale=" + g.transform.lossyScale + " kids=" + g.transform.childCount); break; }
             default: Console.WriteLine("unknown command: " + words[0]); break;
         }
         return true;

@@ -45,6 +45,7 @@ public class MainManager : MonoBehaviour
     void Start()
     {
         Init();
+        AudioManager.Instance.UpdateBgm();
 
         GameData.Instance.Init();
         PaintingManager.Instance.Init();

@@ -11,20 +11,20 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float unscaledTime;
+        static double scaledTime, unscaled;
         internal static int frameCount;
 
         public static float timeScale = 1;
         public static float deltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float time { get { return (float)scaledTime; } }
+        public static float realtimeSinceStartup { get { return (float)unscaled; } }
 
         internal static void Advance()
         {
             frameCount++;
             deltaTime = timeScale / 60f;
-            time += deltaTime;
-            unscaledTime += 1 / 60f;
+            scaledTime += timeScale / 60.0;
+            unscaled += 1 / 60.0;
         }
     }
 

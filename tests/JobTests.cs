@@ -409,6 +409,14 @@ public class JobTests : GameTest
         int splits = (int)typeof(BrushController).GetField("curSplitCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BrushController.Instance);
         Assert.True(splits > 0);
         Assert.Equal((3300 - splits) / 3300f, Find(Brush + "/dianliang/fill").GetComponent<Image>().fillAmount, 4);
+
+        var top = WithHalls(Saved(money: 1e6f), 1);
+        top["upgradeLevel"] = 5;
+        Start(prefs: top);
+        Do("tap " + Canvas + "/Down/upgrade/btn", "wait 0.6", "tap " + Canvas + "/Pop/UpgradePop/bg/upgradeBtn");
+        Assert.Contains("已满级", Show(Canvas));
+        Assert.Equal(1e6f, Money);
+        Assert.Equal(0.5f, UpgradeManager.Instance.GetAddition(), 4);
         AssertNoException();
     }
 

@@ -94,30 +94,52 @@ namespace UnityEngine
             colliders.RemoveAll(c => c.destroyed);
             colliders2D.RemoveAll(c => c.destroyed);
             HashSet<(Component, Component)> now = new HashSet<(Component, Component)>();
-            Pairs(colliders.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList(), c => InParents<Rigidbody>(c) != null,
-                (a, b) => (a.isTrigger || b.isTrigger) && Overlap3D((BoxCollider)a, (BoxCollider)b), "OnTriggerEnter", now);
-            List<Collider2D> loose = colliders2D.Where(c => c.enabled && InParents<Rigidbody2D>(c) == null && c.gameObject.activeInHierarchy).ToList();
-            if (loose.Count > 0)
-            {
-                List<Collider2D> all = colliders2D.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
-                Pairs(all, c => InParents<Rigidbody2D>(c) != null, (a, b) => (a.isTrigger || b.isTrigger) && Overlap2D(a, b), "OnTriggerEnter2D", now);
-            }
+            Pairs(colliders.Where(c => c.enabled && c.gameObject.activeInHierarchy).Select(Of).ToList(), "OnTriggerEnter", now);
+            List<Collider2D> active2D = colliders2D.Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
+            if (active2D.Any(c => InParents<Rigidbody2D>(c) == null)) Pairs(active2D.Select(Of).ToList(), "OnTriggerEnter2D", now);
             touching = now;
         }
 
-        static void Pairs<T>(List<T> list, Func<T, bool> hasBody, Func<T, T, bool> overlap, string message, HashSet<(Component, Component)> now) where T : Component
+        /// <summary>A collider's world shape, worked out once a step: a box (radius below 0) or a circle.</summary>
+        struct Shape
         {
-            List<T> withBody = list.Where(hasBody).ToList();
-            List<T> without = list.Except(withBody).ToList();
-            foreach (T a in withBody)
+            public Component collider;
+            public Vector3 center, half;
+            public float radius;
+            public bool trigger, body, flat;
+        }
+
+        static Shape Of(Collider c)
+        {
+            BoxCollider box = (BoxCollider)c;
+            return new Shape
             {
-                foreach (T b in without)
+                collider = c, center = c.transform.TransformPoint(box.center), radius = -1, trigger = c.isTrigger,
+                half = Abs(Vector3.Scale(c.transform.lossyScale, box.size)) / 2, body = InParents<Rigidbody>(c) != null,
+            };
+        }
+
+        static Shape Of(Collider2D c)
+        {
+            Vector3 scale = Abs(c.transform.lossyScale);
+            Shape shape = new Shape { collider = c, center = c.transform.TransformPoint(c.offset), radius = -1, trigger = c.isTrigger, body = InParents<Rigidbody2D>(c) != null, flat = true };
+            if (c is CircleCollider2D circle) shape.radius = circle.radius * Math.Max(scale.x, scale.y);
+            else shape.half = Vector3.Scale(scale, (Vector3)((BoxCollider2D)c).size) / 2;
+            return shape;
+        }
+
+        /// <summary>Trigger enter for new overlaps between a collider with a Rigidbody and one without, at least one a trigger.</summary>
+        static void Pairs(List<Shape> shapes, string message, HashSet<(Component, Component)> now)
+        {
+            foreach (Shape a in shapes.Where(s => s.body))
+            {
+                foreach (Shape b in shapes.Where(s => !s.body))
                 {
-                    if (!overlap(a, b)) continue;
-                    now.Add((a, b));
-                    if (touching.Contains((a, b))) continue;
-                    Enter(a, b, message);
-                    Enter(b, a, message);
+                    if (!(a.trigger || b.trigger) || !Overlap(a, b)) continue;
+                    now.Add((a.collider, b.collider));
+                    if (touching.Contains((a.collider, b.collider))) continue;
+                    Enter(a.collider, b.collider, message);
+                    Enter(b.collider, a.collider, message);
                 }
             }
         }
@@ -136,35 +158,20 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(angle / 2));
         }
 
-        static bool Overlap3D(BoxCollider a, BoxCollider b)
-        {
-            Vector3 ca = a.transform.TransformPoint(a.center), cb = b.transform.TransformPoint(b.center);
-            Vector3 ha = Abs(Vector3.Scale(a.transform.lossyScale, a.size)) / 2, hb = Abs(Vector3.Scale(b.transform.lossyScale, b.size)) / 2;
-            return Math.Abs(ca.x - cb.x) <= ha.x + hb.x && Math.Abs(ca.y - cb.y) <= ha.y + hb.y && Math.Abs(ca.z - cb.z) <= ha.z + hb.z;
-        }
-
         static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
 
-        static bool Overlap2D(Collider2D a, Collider2D b)
+        static bool Overlap(Shape a, Shape b)
         {
-            if (a is BoxCollider2D && b is CircleCollider2D) return Overlap2D(b, a);
-            Vector3 ca = a.transform.TransformPoint(a.offset), cb = b.transform.TransformPoint(b.offset);
-            Vector3 sa = Abs(a.transform.lossyScale), sb = Abs(b.transform.lossyScale);
-            if (a is CircleCollider2D circle)
+            if (a.radius < 0 && b.radius >= 0) return Overlap(b, a);
+            float dx = a.center.x - b.center.x, dy = a.center.y - b.center.y;
+            if (a.radius >= 0 && b.radius >= 0) return dx * dx + dy * dy <= (a.radius + b.radius) * (a.radius + b.radius);
+            if (a.radius >= 0)
             {
-                float r = circle.radius * Math.Max(sa.x, sa.y);
-                if (b is CircleCollider2D other)
-                {
-                    float r2 = other.radius * Math.Max(sb.x, sb.y);
-                    return new Vector2(ca.x - cb.x, ca.y - cb.y) is var d && d.x * d.x + d.y * d.y <= (r + r2) * (r + r2);
-                }
-                Vector2 half = new Vector2(((BoxCollider2D)b).size.x * sb.x / 2, ((BoxCollider2D)b).size.y * sb.y / 2);
-                float dx = ca.x - Mathf.Clamp(ca.x, cb.x - half.x, cb.x + half.x);
-                float dy = ca.y - Mathf.Clamp(ca.y, cb.y - half.y, cb.y + half.y);
-                return dx * dx + dy * dy <= r * r;
+                float ex = a.center.x - Mathf.Clamp(a.center.x, b.center.x - b.half.x, b.center.x + b.half.x);
+                float ey = a.center.y - Mathf.Clamp(a.center.y, b.center.y - b.half.y, b.center.y + b.half.y);
+                return ex * ex + ey * ey <= a.radius * a.radius;
             }
-            BoxCollider2D ba = (BoxCollider2D)a, bb = (BoxCollider2D)b;
-            return Math.Abs(ca.x - cb.x) <= (ba.size.x * sa.x + bb.size.x * sb.x) / 2 && Math.Abs(ca.y - cb.y) <= (ba.size.y * sa.y + bb.size.y * sb.y) / 2;
+            return Math.Abs(dx) <= a.half.x + b.half.x && Math.Abs(dy) <= a.half.y + b.half.y && (a.flat || Math.Abs(a.center.z - b.center.z) <= a.half.z + b.half.z);
         }
     }
 }

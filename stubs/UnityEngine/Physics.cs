@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Acceleration }
     public enum CollisionDetectionMode2D { Discrete, Continuous }
 
     public class Collider : Component

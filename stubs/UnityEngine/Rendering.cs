@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32, BGRA32 }
+    public enum TextureFormat { BGRA32 }
 
     public class Texture : Object
     {
@@ -84,7 +84,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None, VisibleInsideMask }
 
     public class SpriteRenderer : Renderer
     {

@@ -57,7 +57,7 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
     public static class Application
     {

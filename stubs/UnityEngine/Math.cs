@@ -80,7 +80,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
-        static Quaternion AxisAngle(Vector3 axis, float degrees)
+        internal static Quaternion AxisAngle(Vector3 axis, float degrees)
         {
             double h = degrees * Math.PI / 360.0;
             float s = (float)Math.Sin(h);

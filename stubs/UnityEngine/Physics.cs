@@ -88,7 +88,7 @@ namespace UnityEngine
             foreach (Rigidbody b in bodies.Where(b => !b.isKinematic && b.gameObject.activeInHierarchy))
             {
                 Vector3 w = b.angularVelocity * Time.deltaTime;
-                if (w.magnitude > 0) b.transform.rotation = AxisRotation(w) * b.transform.rotation;
+                if (w.magnitude > 0) b.transform.rotation = Quaternion.AxisAngle(w.normalized, (float)(w.magnitude * 180 / Math.PI)) * b.transform.rotation;
             }
 
             colliders.RemoveAll(c => c.destroyed);
@@ -148,14 +148,6 @@ namespace UnityEngine
         {
             if (self.destroyed || !self.gameObject.activeInHierarchy) return;
             Engine.SendToObject(self.gameObject, message, other);
-        }
-
-        static Quaternion AxisRotation(Vector3 w)
-        {
-            float angle = w.magnitude;
-            Vector3 axis = w / angle;
-            float s = (float)Math.Sin(angle / 2);
-            return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(angle / 2));
         }
 
         static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }

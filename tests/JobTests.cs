@@ -284,6 +284,8 @@ public class JobTests : GameTest
         Do("wait 2");
         Assert.Equal(path.GetChild(0).position.x + 40, car.position.x, 0);
         Assert.Equal(path.GetChild(0).position.z, car.position.z, 3);
+        Do("wait 33");
+        Assert.Equal(path.GetChild(0).position.x + 120, car.position.x, 0);
         AssertNoException();
     }
 

@@ -70,7 +70,7 @@ namespace DG.Tweening
                 capture?.Invoke();
             }
             elapsed += dt;
-            while (duration <= 0 || elapsed >= duration)
+            while (duration <= 0 || elapsed >= duration - 1e-3f)
             {
                 Apply(1);
                 loop++;

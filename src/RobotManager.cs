@@ -214,11 +214,11 @@ public class RobotManager : MonoBehaviour
         var maxAreaIndex = PlayerPrefs.GetInt("maxAreaIndex", 0);
         for (int i = 0; i < maxAreaIndex + 1; i++)
         {
-            robotTrans.GetChild(i).DOKill();
+            robotTrans.GetChild(i).Find("robot").DOKill();
             var initPos = robotTrans.GetChild(i).Find("initPos").position;
-            var dis = Vector3.Distance(robotTrans.GetChild(i).position, initPos);
+            var dis = Vector3.Distance(robotTrans.GetChild(i).Find("robot").position, initPos);
             var time = dis / moveSpeed;
-            robotTrans.GetChild(i).DOMove(initPos, time).SetEase(Ease.Linear);
+            robotTrans.GetChild(i).Find("robot").DOMove(initPos, time).SetEase(Ease.Linear);
         }
     }
 

@@ -331,6 +331,11 @@ public class JobTests : GameTest
         Assert.Contains("自动拾取已启动", Show(Canvas));
         Do("wait 295");
         Assert.False(Active(Canvas + "/Down/robot/fill"));
+        Transform robot = Find("IdleScene/Robot/robot3/robot").transform;
+        Do("wait 14");
+        Assert.Equal(Find("IdleScene/Robot/robot3/initPos").transform.position, robot.position);
+        Do("wait 14");
+        Assert.Equal(Find("IdleScene/Robot/robot3/initPos").transform.position, robot.position);
 
         TTADManager.Instance.couldShow = false;
         Do("tap " + Canvas + "/Down/robot/btn", "wait 0.6", "tap " + Canvas + "/Pop/RobotPop/bg/openBtn");

@@ -117,7 +117,7 @@ public class Player
         return current?.gameObject;
     }
 
-    /// <summary>A Button is clicked on release; otherwise the collider there gets OnMouseDown and OnMouseUp.</summary>
+    /// <summary>A Button is clicked on release; otherwise the collider there, if switched on, gets OnMouseDown and OnMouseUp.</summary>
     public void Tap(string path)
     {
         GameObject target = Find(path);
@@ -128,6 +128,11 @@ public class Player
         }
         UnityEngine.UI.Button button = target.GetComponent<UnityEngine.UI.Button>();
         Collider collider = target.GetComponent<Collider>();
+        if (button == null && collider != null && !collider.enabled)
+        {
+            Console.WriteLine("tap: " + path + " has its collider switched off");
+            return;
+        }
         GameObject mouseTarget = button == null && collider != null ? Physics.MouseTarget(collider) : null;
         if (mouseTarget == null) UnityEngine.EventSystems.EventSystem.tapTarget = target;
         Frame(() =>

@@ -145,7 +145,7 @@ public static class Scenes
         Label(enter, "name");
         Label(enter, "rate");
         Label(Btn(enter, "enterBtn").transform, "price");
-        Label(Btn(enter, "adBtn").transform, "price");
+        Label(Btn(enter, "adBtn", false).transform, "price");
         Label(enter, "cellName");
         Add<Image>(enter, "image");
         Stars(Node(Node(Node(enter, "maxStar"), "star"), "star"), 8);

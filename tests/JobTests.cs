@@ -85,6 +85,8 @@ public class JobTests : GameTest
         Do("tap " + Cells + "0/btn", "wait 0.6");
         Assert.Equal("包括<color=#88C35B>普通</color>、<color=#4BB7B2>精良</color>、<color=#3875F1>稀有</color>品质的作品", TextOf(Enter + "/rate"));
         Assert.Equal(3, Find(Enter + "/maxStar/star/star").transform.Cast<Transform>().Count(s => s.gameObject.activeSelf));
+        Assert.False(Active(Enter + "/adBtn"));
+        Assert.DoesNotContain("AdButtonShow", Output);
         Do("tap " + Enter + "/enterBtn", "wait 4");
         Assert.InRange(Money, 8000 - 3900 * 1.1f, 8000 - 3900 * 0.9f);
         Assert.True(Active("PlayScene"));
@@ -148,6 +150,9 @@ public class JobTests : GameTest
         Assert.Equal(1f, down.localScale.x, 3);
         Assert.True(Active(Brush + "/ReSelect"));
         Assert.True(Active(Brush + "/Locking"));
+        Do("tap PlayScene/imageParent/#0/FrameMask/down", "wait 2");
+        Assert.Equal(Vector3.zero, down.Find("PhotoFrame").localPosition);
+        Assert.True(Active(Brush + "/ReSelect"));
         Do("tap " + Brush + "/ReSelect", "wait 2.5");
         Assert.Equal(1 / 3f, down.localScale.x, 3);
         Assert.False(Active(Brush + "/ReSelect"));

@@ -508,6 +508,11 @@ public static class Scenes
         xiliang.guide2 = guides[1];
         xiliang.guide3 = guides[2];
         xiliang.guide4 = guides[3];
+        UnityEngine.Events.UnityAction[] shows = { xiliang.Show1, xiliang.Show2, xiliang.Show3, xiliang.Show4 };
+        for (int i = 0; i < 4; i++)
+        {
+            Btn(xiliang.transform, "show" + (i + 1)).onClick.AddListener(shows[i]);
+        }
     }
 
     static void Wheel()

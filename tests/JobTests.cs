@@ -629,12 +629,12 @@ public class JobTests : GameTest
         Do("wait 1.1");
         Assert.Equal(80, Find(PackageCells.TrimEnd('#', '/')).transform.childCount);
         Assert.Equal(79, PlayerPrefs.GetInt("packageState_129", -1));
-        Xiliang xiliang = Find("Xiliang").GetComponent<Xiliang>();
         string words = TextOf("Xiliang/guide3/content");
-        xiliang.Show3();
+        Do("tap Xiliang/show3");
         Assert.Equal(new[] { false, false, true, false }, Enumerable.Range(1, 4).Select(i => Active("Xiliang/guide" + i)));
-        Assert.Equal("", TextOf("Xiliang/guide3/content"));
-        Do("wait " + (words.Length * 0.1f + 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Do("wait 1");
+        Assert.Equal(words.Substring(0, 10), TextOf("Xiliang/guide3/content"));
+        Do("wait " + (words.Length * 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Assert.Equal(words, TextOf("Xiliang/guide3/content"));
         AssertNoException();
     }

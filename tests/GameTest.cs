@@ -36,13 +36,14 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("no_proxy", "");
     }
 
-    /// <summary>The saved state of a player past the tutorial's first round, hall 0 open.</summary>
+    /// <summary>The saved state of a player past the tutorial's first round, hall 0 open, who played today.</summary>
     protected static Dictionary<string, object> Saved(float money = 8000)
     {
         return new Dictionary<string, object>
         {
             ["firstMoney"] = 1, ["money"] = money, ["bofuGuide"] = 1, ["putGuide"] = 1, ["hasShowRate"] = 1,
             ["areaUnlock_0"] = 1, ["maxAreaIndex"] = 0, ["frameState_0"] = -1, ["frameState_1"] = -1, ["frameState_2"] = -1,
+            ["DayOfYear"] = DateTime.Now.DayOfYear,
         };
     }
 

@@ -393,7 +393,8 @@ public class JobTests : GameTest
         prefs["offlineTime"] = DateTime.Now.AddSeconds(-100).ToBinary().ToString();
         Start(prefs: prefs);
         Assert.InRange(TimeManager.Instance.GetOfflineSeconds(), 100, 102);
-        for (int i = 0; i < 50 && PlayerPrefs.GetInt("NewDay", 0) == 0; i++) Do("wait 0.1");
+        // The reply takes real time, not game time, and a failed request is retried 5 s later.
+        for (DateTime until = DateTime.Now.AddSeconds(10); PlayerPrefs.GetInt("NewDay", 0) == 0 && DateTime.Now < until; System.Threading.Thread.Sleep(10)) Do("wait 0.1");
         Assert.Equal(1, PlayerPrefs.GetInt("NewDay", 0));
         Assert.Equal(0, PlayerPrefs.GetInt("curPassCount", -1));
         Assert.Equal(4, PlayerPrefs.GetInt("CurPlayDay", 0));

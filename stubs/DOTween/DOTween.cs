@@ -29,7 +29,15 @@ namespace DG.Tweening
             tweens.Add(tween);
         }
 
-        internal static void Kill(Object target) { foreach (Tween t in tweens.Where(t => ReferenceEquals(t.target, target))) t.killed = true; }
+        /// <summary>Stops a target's tweens; with complete, each first jumps to its end and runs its OnComplete.</summary>
+        internal static void Kill(Object target, bool complete)
+        {
+            foreach (Tween t in tweens.Where(t => ReferenceEquals(t.target, target) && !t.killed).ToList())
+            {
+                t.killed = true;
+                if (complete) t.Complete();
+            }
+        }
 
         static void Update()
         {
@@ -85,6 +93,13 @@ namespace DG.Tweening
                 if (duration <= 0) return;
             }
             Apply(elapsed / duration);
+        }
+
+        internal void Complete()
+        {
+            if (!started) capture?.Invoke();
+            Apply(1);
+            if (onComplete != null) Engine.Safe(() => onComplete());
         }
 
         void Apply(float t)
@@ -250,7 +265,7 @@ namespace DG.Tweening
                 (a, b, k) => b.Substring(0, (int)Math.Round(b.Length * Mathf.Clamp(k, 0, 1))));
         }
 
-        public static void DOKill(this Component target) { DOTween.Kill(target); }
+        public static void DOKill(this Component target, bool complete = false) { DOTween.Kill(target, complete); }
     }
 
     public static class DOTweenModuleUI

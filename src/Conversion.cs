@@ -12,8 +12,8 @@ public class Conversion : MonoBehaviour {
     /// <returns></returns>
     public static string StringUnitSix (float v) {
         string str = "";
-        // Zero and negative values both print as "0".
-        if (v <= 0) {
+        // Values that round to zero, negatives included, print as "0".
+        if (v < 0.5f) {
             str = "0";
         } else {
             // The "##" format rounds to a whole number with no separators, so the string length
@@ -84,10 +84,10 @@ public class Conversion : MonoBehaviour {
             if (remain == 1) {
                 // One leading digit keeps one decimal, e.g. 1234 becomes "1.2k"; a trailing zero
                 // is dropped, so 1034 gives "1k".
-                str = str.Remove (count + 2 - 3 * cut, 3 * cut - 2);
+                str = str.Remove (count + 1 - 3 * cut, 3 * cut - 1);
                 str = str.Insert (1, ".");
                 if (str.EndsWith ("0")) {
-                    str = str.Remove (str.Length - 1, 1);
+                    str = str.Remove (str.Length - 2, 2);
                 }
             } else if (remain == 2) {
                 // Two leading digits keep one decimal, e.g. 12345 becomes "12.3k".

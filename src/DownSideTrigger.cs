@@ -161,6 +161,10 @@ public class DownSideTrigger : MonoBehaviour
 
     public void HideFrame()
     {
+        // A slide-in still under way ends first, so the slide-out starts from the shown place and
+        // the steps that the slide-in starts are stopped below.
+        up.DOKill(true);
+        frame.DOKill(true);
         up.DOLocalMove(up.localPosition + posOffset, 1f);
         frame.DOLocalMove(frame.localPosition + posOffset, 1f).OnComplete(() =>
         {

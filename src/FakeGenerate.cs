@@ -40,6 +40,7 @@ public class FakeGenerate : MonoBehaviour
         startY = Random.Range(0, texture.height - fakeCell.height);
         
         Texture2D newTexture = SetFake(texture, fakeCell);
+        newTexture.Apply();
 
         GetComponent<SpriteRenderer>().sprite = Sprite.Create(newTexture, new Rect(0, 0, newTexture.width, newTexture.height), Vector2.zero);
 

@@ -161,9 +161,10 @@ public class ImageToPixel : MonoBehaviour
         parent.SetParent(pixelFrame);
         parent.position = new Vector3(3.15f, 3.15f, 0);
         parentList.Add(parent.gameObject);
-        // This texture is replaced on the next line, so the read uses the sprite's own texture,
-        // which must be readable for GetPixel.
+        // This texture is destroyed and replaced on the next line, so the read uses the sprite's
+        // own texture, which must be readable for GetPixel.
         texture = new Texture2D(128, 128, TextureFormat.BGRA32, false);
+        Destroy(texture);
         texture = GetComponent<SpriteRenderer>().sprite.texture;
         texture.Apply();
         curGoList = new List<List<GameObject>>();

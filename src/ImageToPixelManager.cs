@@ -145,7 +145,7 @@ public class ImageToPixelManager : MonoBehaviour
     {
         foreach (var VARIABLE in toPixelList)
         {
-            VARIABLE.GetComponentInChildren<DownSideTrigger>().ResetFrame();
+            VARIABLE.GetComponentInChildren<DownSideTrigger>(true).ResetFrame();
         }
     }
     

@@ -383,7 +383,7 @@ public class PackageManager : MonoBehaviour {
                 return;
             }
             // Read before CancelDisplayPainting, because that call resets packageFrame_ to -1.
-            int frameIndex = PlayerPrefs.GetInt("packageFrame_" + packageIndex, 0); 
+            int frameIndex = PlayerPrefs.GetInt("packageFrame_" + packageIndex, -1); 
             isDisplaying = (PlayerPrefs.GetInt("packageDisplay_" + packageIndex, 0) == 1);
             if (isDisplaying) {
                 CancelDisplayPainting(packageIndex);

@@ -92,7 +92,8 @@ public class TimeManager : MonoBehaviour {
         while (true) {
             // Scaled time, so play time stops counting while timeScale is 0.
             yield return new WaitForSeconds (1);
-            time++;
+            // Read again each second, so a reset by CheckNewDay is kept.
+            time = PlayerPrefs.GetFloat ("CurPlayTime", 0) + 1;
             PlayerPrefs.SetFloat ("CurPlayTime", time);
             // Once per full minute of play, reported to TTADManager.
             if (time % 60 == 0) {

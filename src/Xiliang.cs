@@ -31,8 +31,8 @@ public class Xiliang : MonoBehaviour
         guide3.gameObject.SetActive(false);
         guide4.gameObject.SetActive(false);
         Text txtWords = guide1.Find("content").GetComponent<Text>();
-        // Reads the text currently shown. Calling again mid-tween retypes only the part typed so
-        // far.
+        // A typing still under way is completed first, so the whole text is retyped.
+        txtWords.DOKill(true);
         string words = txtWords.text;
         // Cleared first so DOText types from empty instead of morphing from the full text.
         txtWords.text = "";
@@ -46,6 +46,7 @@ public class Xiliang : MonoBehaviour
         guide3.gameObject.SetActive(false);
         guide4.gameObject.SetActive(false);
         Text txtWords = guide2.Find("content").GetComponent<Text>();
+        txtWords.DOKill(true);
         string words = txtWords.text;
         txtWords.text = "";
         txtWords.DOText(words, words.Length * timePerText).SetEase(Ease.Linear);
@@ -58,6 +59,7 @@ public class Xiliang : MonoBehaviour
         guide3.gameObject.SetActive(true);
         guide4.gameObject.SetActive(false);
         Text txtWords = guide3.Find("content").GetComponent<Text>();
+        txtWords.DOKill(true);
         string words = txtWords.text;
         txtWords.text = "";
         txtWords.DOText(words, words.Length * timePerText).SetEase(Ease.Linear);
@@ -70,6 +72,7 @@ public class Xiliang : MonoBehaviour
         guide3.gameObject.SetActive(false);
         guide4.gameObject.SetActive(true);
         Text txtWords = guide4.Find("content").GetComponent<Text>();
+        txtWords.DOKill(true);
         string words = txtWords.text;
         txtWords.text = "";
         txtWords.DOText(words, words.Length * timePerText).SetEase(Ease.Linear);

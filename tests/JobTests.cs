@@ -18,7 +18,7 @@ public class JobTests : GameTest
     {
         Start();
         Do("wait 3");
-        Assert.Equal("8.0k", TextOf(Canvas + "/Top/gold/Text"));
+        Assert.Equal("8k", TextOf(Canvas + "/Top/gold/Text"));
         Assert.True(Active(Canvas + "/Guide/bofu"));
         Assert.Equal("我是你失散多年的大伯父，必加锁…你还记得我吗？", TextOf(Canvas + "/Guide/bofu/content"));
         // Every manager's Init: shop cells, frames with their claim cubes, the door tip, the package, the candidates.
@@ -146,6 +146,10 @@ public class JobTests : GameTest
         Buy(1);
         Transform down = Find("PlayScene/imageParent/#0/FrameMask/down").transform;
         Assert.Equal(1 / 3f, down.localScale.x, 3);
+        // Re-select while the frame still slides in: it slides out from its shown place, and no scan starts.
+        Do("tap PlayScene/imageParent/#0/FrameMask/down", "wait 0.7", "tap " + Brush + "/ReSelect", "wait 2.5");
+        Assert.Equal(-7.2f, down.Find("PhotoFrame").localPosition.x, 3);
+        Assert.False(Active(Brush + "/guide"));
         Do("tap PlayScene/imageParent/#0/FrameMask/down", "wait 2");
         Assert.Equal(1f, down.localScale.x, 3);
         Assert.True(Active(Brush + "/ReSelect"));
@@ -223,13 +227,17 @@ public class JobTests : GameTest
         Do("tap " + CellInfo + "/backBtn", "tap " + PackageCells + "0/infoMask", "wait 0.6", "tap " + CellInfo + "/cancelBtn");
         Assert.Equal(5, PlayerPrefs.GetInt("frameState_0", -2));
         Assert.True(Active(PackageCells + "0/displaying"));
+        // Selling a painting that hangs nowhere leaves frame 0's painting hung.
+        Do("tap " + PackageCells + "1/infoMask", "wait 0.6", "tap " + CellInfo + "/saleBtn", "wait 0.1");
+        Assert.Equal(5, PlayerPrefs.GetInt("frameState_0", -2));
+        Assert.Equal(8000 + GameData.Instance.paintingPrice[8], Money);
         Do("tap " + Package + "/curPainting/cancelBtn");
         Assert.Equal(-1, PlayerPrefs.GetInt("frameState_0", -2));
         Assert.False(Active(PackageCells + "0/displaying"));
         Do("tap " + PackageCells + "0/infoMask", "wait 0.6", "tap " + CellInfo + "/saleBtn", "wait 0.1");
-        Assert.Equal(8000 + GameData.Instance.paintingPrice[1], Money);
+        Assert.Equal(8000 + GameData.Instance.paintingPrice[8] + GameData.Instance.paintingPrice[1], Money);
         Assert.Equal(-1, PlayerPrefs.GetInt("packageState_0", 0));
-        Assert.Equal(1, Find(PackageCells.TrimEnd('#', '/')).transform.childCount);
+        Assert.Equal(0, Find(PackageCells.TrimEnd('#', '/')).transform.childCount);
         AssertNoException();
     }
 
@@ -394,11 +402,24 @@ public class JobTests : GameTest
         Start(prefs: prefs);
         Assert.InRange(TimeManager.Instance.GetOfflineSeconds(), 100, 102);
         // The reply takes real time, not game time, and a failed request is retried 5 s later.
-        for (DateTime until = DateTime.Now.AddSeconds(10); PlayerPrefs.GetInt("NewDay", 0) == 0 && DateTime.Now < until; System.Threading.Thread.Sleep(10)) Do("wait 0.1");
+        Action awaitNewDay = () =>
+        {
+            for (DateTime until = DateTime.Now.AddSeconds(10); PlayerPrefs.GetInt("NewDay", 0) == 0 && DateTime.Now < until; System.Threading.Thread.Sleep(10)) Do("wait 0.1");
+        };
+        awaitNewDay();
         Assert.Equal(1, PlayerPrefs.GetInt("NewDay", 0));
         Assert.Equal(0, PlayerPrefs.GetInt("curPassCount", -1));
         Assert.Equal(4, PlayerPrefs.GetInt("CurPlayDay", 0));
         Assert.Equal(DateTime.Now.DayOfYear, PlayerPrefs.GetInt("DayOfYear", 0));
+
+        // A reply that comes after the play time has counted for a while starts it again from 0.
+        Do("wait 5");
+        PlayerPrefs.SetInt("NewDay", 0);
+        PlayerPrefs.SetInt("DayOfYear", DateTime.Now.AddDays(-1).DayOfYear);
+        TimeManager.Instance.StartCoroutine("CheckNewDay");
+        awaitNewDay();
+        Do("wait 2");
+        Assert.InRange(PlayerPrefs.GetFloat("CurPlayTime", -1), 1, 3);
         AssertNoException();
     }
 
@@ -551,7 +572,7 @@ public class JobTests : GameTest
         Assert.Equal("999", Conversion.StringUnit(999));
         Assert.Equal("12.3k", Conversion.StringUnit(12345));
         Assert.Equal("123k", Conversion.StringUnit(123456));
-        Assert.Equal("1.23B", Conversion.StringUnit(1234567890));
+        Assert.Equal("1.2B", Conversion.StringUnit(1234567890));
         Assert.Equal("1,234", Conversion.StringUnitSix(1234));
         Assert.Equal("12,345K", Conversion.StringUnitSix(12345678));
         Assert.Equal("0", Conversion.StringUnitSix(-5));
@@ -635,7 +656,11 @@ public class JobTests : GameTest
         Assert.Equal(new[] { false, false, true, false }, Enumerable.Range(1, 4).Select(i => Active("Xiliang/guide" + i)));
         Do("wait 1");
         Assert.Equal(words.Substring(0, 10), TextOf("Xiliang/guide3/content"));
-        Do("wait " + (words.Length * 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        string typing = "wait " + (words.Length * 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        Do(typing);
+        Assert.Equal(words, TextOf("Xiliang/guide3/content"));
+        // Shown again while still typing: the whole text is typed again, not the part typed so far.
+        Do("tap Xiliang/show3", "wait 1.5", "tap Xiliang/show3", typing);
         Assert.Equal(words, TextOf("Xiliang/guide3/content"));
         AssertNoException();
     }

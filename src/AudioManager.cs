@@ -84,7 +84,7 @@ public class AudioManager : MonoBehaviour {
 
 	public void UpdateBgm()
     {
-        float[] a = {
+        float[] bgmVolume = {
 			1,
 			0.7f,
 			1,
@@ -94,7 +94,7 @@ public class AudioManager : MonoBehaviour {
 		};
 
 		// worldIndex is 1-based. The volume table allows 1–6.
-		int Index = PlayerPrefs.GetInt("worldIndex", 1);
+		int worldIndex = PlayerPrefs.GetInt("worldIndex", 1);
 		if (bgmAudio == null)
 		{
 			GameObject obj = GameObject.Instantiate(audioSource, transform);
@@ -103,10 +103,10 @@ public class AudioManager : MonoBehaviour {
 			// sources.
 			bgmAudio.loop = true;
 		}
-        if (bgm[Index - 1] != null)
+        if (bgm[worldIndex - 1] != null)
         {
-			bgmAudio.volume = a[Index-1];
-			bgmAudio.clip = bgm[Index-1];
+			bgmAudio.volume = bgmVolume[worldIndex-1];
+			bgmAudio.clip = bgm[worldIndex-1];
 			bgmAudio.Play();
         }
         else

@@ -78,8 +78,8 @@ public class CustomerManager : MonoBehaviour
             Vector3 pos1 = trans.GetChild(0).position;
             Vector3 pos2 = trans.GetChild(1).position;
             Vector3 dir = (pos2 - pos1).normalized;
-            float lenth = Vector3.Distance(pos1, pos2);
-            return pos1 + dir * UnityEngine.Random.Range(0, lenth);
+            float length = Vector3.Distance(pos1, pos2);
+            return pos1 + dir * UnityEngine.Random.Range(0, length);
         }
         #endregion
         List<Vector3> poslist = new List<Vector3>();

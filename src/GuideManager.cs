@@ -373,7 +373,7 @@ public class GuideManager : MonoBehaviour
         curFingerIe = StartCoroutine(FingerMove(guideParent.Find("buyEnd")));        
     }
 
-    public void EndBuyeEndGuide()
+    public void EndBuyEndGuide()
     {
         guideParent.Find("buyEnd").gameObject.SetActive(false);
         StopFingerMove();

@@ -143,9 +143,9 @@ public class ImageToPixelManager : MonoBehaviour
 
     public void ResetAllFrame()
     {
-        foreach (var VARIABLE in toPixelList)
+        foreach (var toPixel in toPixelList)
         {
-            VARIABLE.GetComponentInChildren<DownSideTrigger>(true).ResetFrame();
+            toPixel.GetComponentInChildren<DownSideTrigger>(true).ResetFrame();
         }
     }
     

@@ -55,7 +55,7 @@ public class MainManager : MonoBehaviour
         CustomerManager.Instance.Init();
         CarManager.Instance.Init();
         GuideManager.Instance.Init();
-        OfflineManager.Instance.OpenOnlinePop();
+        OfflineManager.Instance.OpenOfflinePop();
         ImageToPixelManager.Instance.Init();
         UpgradeManager.Instance.Init();
         RobotManager.Instance.Init();
@@ -67,13 +67,13 @@ public class MainManager : MonoBehaviour
         {
             // When the app resumes, the offline popup opens after a 0.05 s delay rather than in
             // the same callback.
-            Invoke("DlayOffline", 0.05f);
+            Invoke("DelayOffline", 0.05f);
         }
     }
 
-    private void DlayOffline()
+    private void DelayOffline()
     {
-        OfflineManager.Instance.OpenOnlinePop();
+        OfflineManager.Instance.OpenOfflinePop();
     }
 
     void Init()

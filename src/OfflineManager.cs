@@ -22,7 +22,7 @@ public class OfflineManager : MonoBehaviour {
     /// <summary>
     /// 显示离线弹窗
     /// </summary>
-    public void OpenOnlinePop () {
+    public void OpenOfflinePop () {
         // Stops a second call from rebinding the claim button while the popup is already showing.
         if (inOpen) {
             return;

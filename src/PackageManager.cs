@@ -350,8 +350,8 @@ public class PackageManager : MonoBehaviour {
                 CancelDisplayPainting(packageIndex);
             }
 
-            int doorFrameIndex = PaintingManager.Instance.GetAreaIndex(curFrameIndex);
-            int rateLimit = DoorManager.Instance.GetRateLimit(doorFrameIndex);
+            int areaIndex = PaintingManager.Instance.GetAreaIndex(curFrameIndex);
+            int rateLimit = DoorManager.Instance.GetRateLimit(areaIndex);
             // The limit comes from the area holding the current frame, not from the painting's
             // slot.
             if (rateLevel > rateLimit) {
@@ -360,9 +360,9 @@ public class PackageManager : MonoBehaviour {
                 // This must run before framePackageIndex_ is written below, because
                 // CancelDisplayPainting sets this frame's key to -1. If this painting was already
                 // hung here, the take-down above has already cleared it, so this reads -1.
-                int oldDisplayFrame = PlayerPrefs.GetInt("framePackageIndex_" + curFrameIndex, -1);
-                if (oldDisplayFrame > -1) {
-                    CancelDisplayPainting(oldDisplayFrame);
+                int oldPackageIndex = PlayerPrefs.GetInt("framePackageIndex_" + curFrameIndex, -1);
+                if (oldPackageIndex > -1) {
+                    CancelDisplayPainting(oldPackageIndex);
                 }
                 PlayerPrefs.SetInt("packageDisplay_" + packageIndex, 1);
                 PlayerPrefs.SetInt("packageFrame_" + packageIndex, curFrameIndex);

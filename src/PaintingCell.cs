@@ -217,14 +217,14 @@ public class PaintingCell : MonoBehaviour
     {
         reward = 0;
         claimReward = 0;
-        float[] rewordArr = GameData.Instance.paintingReward;
+        float[] rewardArr = GameData.Instance.paintingReward;
         while (true)
         {
             int state = PlayerPrefs.GetInt("frameState_" + frameIndex, -2);
             if (state >= 0)
             {
                 int rateLevel = PaintingManager.Instance.GetPaintingRate(state);
-                float rewardAmount = rewordArr[rateLevel];
+                float rewardAmount = rewardArr[rateLevel];
                 reward += rewardAmount / 60;
             }
 
@@ -237,12 +237,12 @@ public class PaintingCell : MonoBehaviour
     /// </summary>
     public float GetCurFrameReward()
     {
-        float[] rewordArr = GameData.Instance.paintingReward;
+        float[] rewardArr = GameData.Instance.paintingReward;
         int state = PlayerPrefs.GetInt("frameState_" + frameIndex, -2);
         if (state >= 0)
         {
             int rateLevel = PaintingManager.Instance.GetPaintingRate(state);
-            return rewordArr[rateLevel];
+            return rewardArr[rateLevel];
         }
         return 0;
     }

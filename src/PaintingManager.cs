@@ -325,14 +325,14 @@ public class PaintingManager : MonoBehaviour
     /// </summary>
     public int GetPaintingRate(int index)
     {
-        int length;
+        int level;
         int count = 0;
-        for (length = 0; length <= rateCount.Length; length++)
+        for (level = 0; level <= rateCount.Length; level++)
         {
-            count += rateCount[length];
+            count += rateCount[level];
             if (index < count)
             {
-                return length + 1;
+                return level + 1;
             }
         }
 

@@ -50,7 +50,7 @@ public class PixelCell : MonoBehaviour
 
         // Reads the layer number from the parent's name "parent_N", so the naming in ImageToPixel
         // must stay as it is.
-        int length = int.Parse(transform.parent.name.Split('_')[1]);
+        int layer = int.Parse(transform.parent.name.Split('_')[1]);
         //像素块切割音效
         if (Application.platform==RuntimePlatform.IPhonePlayer)
         {
@@ -59,7 +59,7 @@ public class PixelCell : MonoBehaviour
 
         // One dot becomes four, so the visible count grows by three.
         ProgressManager.Instance.AddCurCellCount(3);
-        BrushController.Instance.AddSplitCount(countArr[length - 1]);
+        BrushController.Instance.AddSplitCount(countArr[layer - 1]);
 
         inScale = true;
         //只有真机才有震动

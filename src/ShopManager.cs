@@ -119,7 +119,7 @@ public class ShopManager : MonoBehaviour
             }
             if (GuideManager.Instance.IsInGuide("buyEnd"))
             {
-                GuideManager.Instance.EndBuyeEndGuide();
+                GuideManager.Instance.EndBuyEndGuide();
             }
             OpenShop();
         });

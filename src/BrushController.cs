@@ -200,7 +200,7 @@ public class BrushController : MonoBehaviour
                     Invoke("HideScan2Tip", 2f);
                 });
             });
-        }); ;
+        });
 
     }
 

@@ -83,7 +83,7 @@ public class DoorManager : MonoBehaviour
     {
         if(tempTip != null)
         {
-            tempTip.gameObject.SetActive(false);
+            tempTip.SetActive(false);
         }
         int index = PlayerPrefs.GetInt("maxAreaIndex", 0);
         // Once every door is unlocked there is no next door to show progress on.

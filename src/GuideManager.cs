@@ -478,7 +478,6 @@ public class GuideManager : MonoBehaviour
          var destTrans = MainManager.Instance.playScene.transform.Find("BrushCanvas").Find("Guide");
         var mask = destTrans.Find("mask").gameObject;
         var skipBtn = destTrans.Find("skipBtn").GetComponent<Button>();
-        var finishTip = destTrans.Find("tip").gameObject;
         mask.SetActive(true);
 
         var bofuTrans = destTrans.Find("bofu");

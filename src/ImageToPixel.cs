@@ -161,10 +161,7 @@ public class ImageToPixel : MonoBehaviour
         parent.SetParent(pixelFrame);
         parent.position = new Vector3(3.15f, 3.15f, 0);
         parentList.Add(parent.gameObject);
-        // This texture is destroyed and replaced on the next line, so the read uses the sprite's
-        // own texture, which must be readable for GetPixel.
-        texture = new Texture2D(128, 128, TextureFormat.BGRA32, false);
-        Destroy(texture);
+        // The sprite's own texture is read, so it must be readable for GetPixel.
         texture = GetComponent<SpriteRenderer>().sprite.texture;
         texture.Apply();
         curGoList = new List<List<GameObject>>();

@@ -83,8 +83,8 @@ public class MainManager : MonoBehaviour
         cameraTouch = Camera.main.GetComponent<TouchInputController>();
         cameraMobile = Camera.main.GetComponent<MobileTouchCamera>();
 
-        idleMask = idleScene.transform.Find("Canvas").transform.Find("mask").GetComponent<Image>();
-        playMask = playScene.transform.Find("BrushCanvas").transform.Find("mask").GetComponent<Image>();
+        idleMask = idleScene.transform.Find("Canvas").Find("mask").GetComponent<Image>();
+        playMask = playScene.transform.Find("BrushCanvas").Find("mask").GetComponent<Image>();
     }
 
     /// <summary>

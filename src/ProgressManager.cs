@@ -40,7 +40,7 @@ public class ProgressManager : MonoBehaviour
 
     public void Init()
     {
-        Transform brushTran = MainManager.Instance.playScene.transform.Find("BrushCanvas").transform;
+        Transform brushTran = MainManager.Instance.playScene.transform.Find("BrushCanvas");
         guideTrans = brushTran.Find("guide");
         progressTrans = brushTran.Find("progress");
         settleTrans = brushTran.Find("SettlePop");
@@ -129,7 +129,7 @@ public class ProgressManager : MonoBehaviour
                 // current run.
                 FinishGame();
                 //进度条满
-                DOTweenModuleUI.DOFillAmount(fill, 1f, 1f);
+                fill.DOFillAmount(1f, 1f);
                 BrushController.Instance.StopMove();
                 BrushController.Instance.transform.DOKill();
                 //图片满时放大所有叶子节点

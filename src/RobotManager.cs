@@ -157,7 +157,6 @@ public class RobotManager : MonoBehaviour
     private IEnumerator MoveRobotIe(Transform robot)
     {
         var trans = robot.Find("robot");
-        _ = robot.Find("initPos").position;
         var path = robot.Find("path");
         yield return null;
         var pathIndex = 0;

@@ -69,7 +69,7 @@ public class ShopManager : MonoBehaviour
 
     private void InitUi()
     {
-        var canvasTrans = MainManager.Instance.idleScene.transform.Find("Canvas").transform;
+        var canvasTrans = MainManager.Instance.idleScene.transform.Find("Canvas");
         shopPop = canvasTrans.Find("Pop").Find("ShopPop");
         cellParent = shopPop.Find("content").Find("Scroll").Find("Viewport").Find("Content");
 
@@ -173,7 +173,7 @@ public class ShopManager : MonoBehaviour
         {
             // Each price varies within 10 percent of the base; a base of 1000 lands between 900
             // and 1100.
-            tempPrice[i] = shopPrice[i] * 1f * Random.Range(0.9f, 1.1f);
+            tempPrice[i] = shopPrice[i] * Random.Range(0.9f, 1.1f);
         }
     }
 

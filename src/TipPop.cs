@@ -23,7 +23,7 @@ public class TipPop : MonoBehaviour {
         // rise ends.
         tipObj.transform.DOScale (1.1f, time);
         tipObj.transform.DOLocalMove (tipObj.transform.localPosition + Vector3.up * 100, time).OnComplete (() => {
-            GameObject.Destroy (tipObj.gameObject);
+            GameObject.Destroy (tipObj);
         });
     }
     /// <summary>
@@ -42,7 +42,7 @@ public class TipPop : MonoBehaviour {
         tipObj.GetComponentInChildren<Text> ().text = str;
         tipObj.transform.DOScale (1.1f, time);
         tipObj.transform.DOLocalMove (tipObj.transform.localPosition + Vector3.up * 100, time).OnComplete (() => {
-            GameObject.Destroy (tipObj.gameObject);
+            GameObject.Destroy (tipObj);
         });
     }
     /// <summary>
@@ -63,7 +63,7 @@ public class TipPop : MonoBehaviour {
         tipObj.transform.localPosition += Vector3.up * offsetY;
         tipObj.transform.DOScale (1.1f, time);
         tipObj.transform.DOLocalMove (tipObj.transform.localPosition + Vector3.up * 100, time).OnComplete (() => {
-            GameObject.Destroy (tipObj.gameObject);
+            GameObject.Destroy (tipObj);
         });
     }
     /// <summary>

@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { BGRA32 }
-
     public class Texture : Object
     {
         public int width { get; protected set; }
@@ -22,8 +20,6 @@ namespace UnityEngine
             this.height = height;
             pixels = new Color[width * height];
         }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         public Color GetPixel(int x, int y)
         {
